@@ -98,7 +98,7 @@ namespace ObroNex
 
             Vector3 vMoment = new Vector3();
 
-            this.CalculateMoment(vIncidentFlowVelocity_ac, out vMoment_ac, Cm);
+            this.CalculateMoment(vIncidentFlowVelocity_ac, out vMoment, Cm);
 
             // The lever arm adds the moment of lift and drag about the CG.
             vMoment += Vector3.Cross(vCGAerodynamicCenter_ac, vLiftForce_ac);

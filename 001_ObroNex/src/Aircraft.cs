@@ -170,14 +170,7 @@ namespace ObroNex
         /// Gets or sets the elevator deflection.
         /// </summary>
         /// <value>The elevator deflection.</value>
-        public float ElevatorDeflection
-        {
-            get { return _ElevatorDeflection; }
-            // The setter stores the commanded value plus the current trim, so the getter returns
-            // commanded plus trim, not what was assigned. Trim changes made later are not folded
-            // in until the next assignment.
-            set { _ElevatorDeflection = value + _Trim; }
-        }
+        public float ElevatorDeflection { get; set; }
 
         /// <summary>
         /// Deflection value of ailerons
@@ -923,7 +916,8 @@ namespace ObroNex
                     q.TouchDownACVelocity_sf = Vector3.Transform(Velocity_wd, qOrientation_wd2sf);                    
                     q.LandingVelocity_ac = Velocity_ac;
                     q.nFirstContact = eGroundContact;
-                    q.RemainingLift_ac = LiftForce_ac - Vector3.Transform(GravityForce_wd, qOrientation_wd2ac);
+                    q.RemainingLift_ac = LiftForce_ac + Vector3.Transform(GravityForce_wd, qOrientation_wd2ac);
+                    q.eStallWarning = eStallWarning;
                     QoL.AddQoTDs(q);
                     QoL.LandingHeightPos_wd = Position_wd;
                     QoL.bTouched = true;
@@ -976,9 +970,7 @@ namespace ObroNex
                 _RudderDeflection = _RudderDeflection < RudderDeflection ? _RudderDeflection + 1 : _RudderDeflection - 1;
             }
 
-            // ElevatorDeflection already holds command plus trim, while _ElevatorDeflection - Trim
-            // is the moved surface without trim, so this comparison mixes a trimmed and an
-            // untrimmed value whenever Trim is nonzero.
+            // The elevator surface moves toward the command plus the trim.
             if (ElevatorDeflection != _ElevatorDeflection - Trim)
             {
                 _ElevatorDeflection = _ElevatorDeflection - Trim < ElevatorDeflection ? _ElevatorDeflection + 1 : _ElevatorDeflection - 1;
@@ -1164,11 +1156,10 @@ namespace ObroNex
             if ((eGroundContact & (int)GroundContact.WheelFront) == (int)GroundContact.WheelFront)
             {
                 // Strut closing speed is the aircraft Y velocity at the strut's upper mount minus
-                // the wheel's own Y velocity. Note the cross order r x w, which is the negative of
-                // the usual w x r.
+                // the wheel's own Y velocity.
                 Gear.WheelFront.dVel_ac =
                     (Velocity_ac +
-                     Vector3.Cross(Gear.WheelFront.vCGShockAbsorberWheelUpperPos_ac, AngularVelocity_ac)).Y -
+                     Vector3.Cross(AngularVelocity_ac, Gear.WheelFront.vCGShockAbsorberWheelUpperPos_ac)).Y -
                     Gear.WheelFront.vWdWheelVel_ac.Y;
                 // Strut extension is measured relative to the base length, so 0 means unloaded and
                 // a negative value means compressed. The value is rounded to centimetres, which
@@ -1192,7 +1183,7 @@ namespace ObroNex
             {
                 Gear.WheelRight.dVel_ac =
                     (Velocity_ac +
-                     Vector3.Cross(Gear.WheelRight.vCGShockAbsorberWheelUpperPos_ac, AngularVelocity_ac)).Y -
+                     Vector3.Cross(AngularVelocity_ac, Gear.WheelRight.vCGShockAbsorberWheelUpperPos_ac)).Y -
                     Gear.WheelRight.vWdWheelVel_ac.Y;
                 Gear.WheelRight.dLen_ac = Gear.WheelRight.vSHUMWheelPos_ac.Length() -
                                                  Gear.WheelRight.ShockAbsorberBaseLength;
@@ -1211,7 +1202,7 @@ namespace ObroNex
             {
                 Gear.WheelLeft.dVel_ac =
                     (Velocity_ac +
-                     Vector3.Cross(Gear.WheelLeft.vCGShockAbsorberWheelUpperPos_ac, AngularVelocity_ac)).Y -
+                     Vector3.Cross(AngularVelocity_ac, Gear.WheelLeft.vCGShockAbsorberWheelUpperPos_ac)).Y -
                     Gear.WheelLeft.vWdWheelVel_ac.Y;
                 Gear.WheelLeft.dLen_ac = Gear.WheelLeft.vSHUMWheelPos_ac.Length() -
                                                  Gear.WheelLeft.ShockAbsorberBaseLength;

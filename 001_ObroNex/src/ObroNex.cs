@@ -689,6 +689,7 @@ namespace ObroNex
     using global::System.Collections.Generic;
     using global::System.Linq;
     using global::System.Text;
+    using global::System.IO;
     using global::Microsoft.Xna.Framework;
 
     /// <summary>

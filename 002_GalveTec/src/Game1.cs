@@ -15,7 +15,6 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Storage;
 using ObroNex;
 using GalveTec.Properties;
-using MapDataContent;
 #endregion
 
 namespace GalveTec
@@ -2215,7 +2214,7 @@ namespace GalveTec
                                         {
                                             aircraft.speed = 0f;
                                         }
-                                        aircraft.stall = (planePhysics.eStallWarning == ObroNex.Polars.EStallWarning.eSpinDanger) || (planePhysics.eStallWarning == ObroNex.Polars.EStallWarning.eUrgent);
+                                        aircraft.stall = (planePhysics.eStallWarning == ObroNex.Polars.EStallWarning.Stall) || (planePhysics.eStallWarning == ObroNex.Polars.EStallWarning.PreStall);
                                         if (aircraft.speed < 5.0f)
                                         {
                                             aircraft.stall = false;
@@ -3317,7 +3316,7 @@ namespace GalveTec
         /// </summary>
         public void BackgroundLoaderSetTerrainData_File(GraphicsDevice device, ref Terrain terrain, string filename)
         {
-            string fullfilename = System.IO.Path.Combine(StorageContainer.TitleLocation, @"TerrainData\" + filename);
+            string fullfilename = System.IO.Path.Combine(StorageContainer.TitleLocation, "TerrainData", filename);
             FileStream fileStream = System.IO.File.Open(fullfilename, FileMode.Open, FileAccess.Read);
             BinaryReader fileReader = new BinaryReader(fileStream);
 
@@ -3514,7 +3513,7 @@ namespace GalveTec
         /// </summary>
         public void BackgroundLoaderSetHeightData_File(ref Terrain terrain, ref int cellX, ref int cellY, string filename)
         {
-            string fullfilename = System.IO.Path.Combine(StorageContainer.TitleLocation, @"TerrainData\" + filename);
+            string fullfilename = System.IO.Path.Combine(StorageContainer.TitleLocation, "TerrainData", filename);
             FileStream fileStream = System.IO.File.Open(fullfilename, FileMode.Open, FileAccess.Read);
             BinaryReader fileReader = new BinaryReader(fileStream);
             byte[] tempDecode = new byte[129 * 129 * 4];
@@ -3772,10 +3771,9 @@ namespace GalveTec
             currentLoadingValue = 0;
             if (loadLargeMap)
             {
-                // The step total shown to the player. For the small map it matches the three
-                // increments made by the loader. For the large map, the loader makes the sixteen
-                // increments counted above.
-                maxLoadingValue = 15;
+                // The step total shown to the player: the three increments of the small map,
+                // and the sixteen the loader makes for the large map.
+                maxLoadingValue = 16;
             }
             else
             {

@@ -7,14 +7,10 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using ObroNex;
-using MapDataContent;
 using GalveTec.Properties;
 
 namespace GalveTec
 {
-    public enum InstrumentDisplay { Large, Medium, Small, None };
-    public enum PlaneStartPositions { apron1, apron2, apron3, hangar1, hangar2, rw15, rw33, final15, valley1, valley2 };
-    public enum StickLayout { LeftFlyer, RightFlyer };
 
     public class UserSettings
     {
@@ -467,8 +463,7 @@ namespace GalveTec
         } // End GetPlaneStartPosition
 
         /// <summary>
-        /// Wraps to rw15, not apron1, so the cycle after a wrap is rw15, rw33, final15, valley1,
-        /// valley2; the apron and hangar positions are only reached from a loaded or default value.
+        /// Steps through all ten start positions in enum order and wraps from valley2 to rw15.
         /// </summary>
         public void SetNextPlaneStartPosition()
         {

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Storage;
-using VirtualDataAircraft;
 using System.IO;
 using System.Threading;
 #endregion
@@ -452,7 +451,7 @@ namespace GalveTec
                 if (fileSlot == maxFiles)
                 {
                     // built-in replay shipped with the game content
-                    string strFilename = System.IO.Path.Combine(Microsoft.Xna.Framework.Storage.StorageContainer.TitleLocation, "Content\\PatternReplay.WHD");
+                    string strFilename = System.IO.Path.Combine(Microsoft.Xna.Framework.Storage.StorageContainer.TitleLocation, "Content", "PatternReplay.WHD");
                     FileStream stream = File.Open(strFilename, FileMode.Open, FileAccess.Read);
                     BinaryReader reader = new BinaryReader(stream);
                     // This stream is opened read only from the title location, which is separate
@@ -476,11 +475,12 @@ namespace GalveTec
             }
             catch 
             {
+                loadingOK = false;
             }
             finally
             {
                 // Set in finally so the game thread is always released, even when opening the file
-                // throws. That exception leaves loadingOK at true.
+                // throws.
                 loadingFinished = true;
             }
         }
@@ -610,11 +610,11 @@ namespace GalveTec
             }
             catch
             {
+                savingOK = false;
             }
             finally
             {
-                // Always set so CheckSavingFinished can clear savingActive. An exception from
-                // OpenContainer leaves savingOK at true.
+                // Always set so CheckSavingFinished can clear savingActive.
                 savingFinished = true;
             }
         }

@@ -1028,7 +1028,7 @@ namespace GalveTec
         /// </summary>
         public void LoadTreeData_File(string filename, ref byte[] buffer, ref byte[] bufferT)
         {
-            string name = System.IO.Path.Combine(StorageContainer.TitleLocation, "TerrainData\\" + filename);
+            string name = System.IO.Path.Combine(StorageContainer.TitleLocation, "TerrainData", filename);
 
             System.IO.FileStream fsLand = System.IO.File.Open(name, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             System.IO.BinaryReader brLand = new System.IO.BinaryReader(fsLand);

@@ -144,6 +144,7 @@ namespace Microsoft.Xna.Framework
             graphicsDeviceManager.CreateDevice();
             FrameLog.Frame = 0;
             FrameLog.MainThread = Thread.CurrentThread;
+            Guide.IsVisible = false;
             PadScript.Read("");
             GamePad.rumbleLeft = 0;
             GamePad.rumbleRight = 0;

@@ -150,7 +150,7 @@ namespace Microsoft.Xna.Framework.GamerServices
             get { return SimulateTrialMode; }
         }
 
-        public static bool IsVisible { get; private set; }
+        public static bool IsVisible { get; internal set; }
 
         public static void ShowSignIn(int paneCount, bool onlineOnly)
         {

@@ -599,9 +599,9 @@ namespace GalveTec
                     else if (gameWasInactive)
                     {
                         gameWasInactive = false;
-                        VDAudioFX.Volume = settings.volumeFX;
-                        VDAudioMusic.Volume = settings.volumeMusic;
-                        ObroNexAudio.VolumeInside = settings.volumeFX;
+                        VDAudioFX.Volume = settings.volumeFX * 2f;
+                        VDAudioMusic.Volume = settings.volumeMusic * 2f;
+                        ObroNexAudio.VolumeInside = settings.volumeFX * 2f;
                     }
                     #endregion
                     #region Menus
@@ -1226,6 +1226,7 @@ namespace GalveTec
                                             if (settings.setHeadPositionActive)
                                             {
                                                 aircraft.Pilot1HeadOriginalPosition = settings.restoreHeadPosition;
+                                                settings.headPosition = settings.restoreHeadPosition;
                                                 aircraft.Update();
                                                 settings.setHeadPositionActive = false;
                                             }
@@ -1239,6 +1240,7 @@ namespace GalveTec
                                             if (settings.setSunPosition)
                                             {
                                                 sunAngles = settings.restoreSunPosition;
+                                                settings.sunPosition = settings.restoreSunPosition;
                                                 settings.setSunPosition = false;
                                             }
                                             else
@@ -3730,9 +3732,9 @@ namespace GalveTec
             aircraft.Pilot1HeadOriginalPosition = settings.headPosition;
             hud.SetInstrumentPosition(!(camera1Mode == CameraMode.InsideAircraft), ref settings);
             sunAngles = settings.sunPosition;
-            ObroNexAudio.VolumeInside = settings.volumeFX;
-            VDAudioFX.Volume = settings.volumeFX;
-            VDAudioMusic.Volume = settings.volumeMusic;
+            ObroNexAudio.VolumeInside = settings.volumeFX * 2f;
+            VDAudioFX.Volume = settings.volumeFX * 2f;
+            VDAudioMusic.Volume = settings.volumeMusic * 2f;
             switch (settings.music)
             {
                 case musicTitles.Track1:
@@ -3831,9 +3833,7 @@ namespace GalveTec
             camera1.ResetZoom();
             settings.settingsMenuActive = false;
             settings.pauseForMenu = false;
-            // Volumes here are doubled, as in the volume menu (line 1849). ApplySettingsToGame and
-            // the reconnect path set them without doubling, so the level heard differs depending
-            // on which path ran last.
+            // Volumes here are doubled, as in the volume menu (line 1849).
             VDAudioFX.Volume = settings.volumeFX * 2f;
             ObroNexAudio.VolumeInside = settings.volumeFX * 2f;
             VDAudioMusic.Volume = settings.volumeMusic * 2f;

@@ -7,8 +7,7 @@ using GalveTec.Properties;
 namespace GalveTec
 {
     /// <summary>
-    /// Draws the 2D layer over the flight: instruments, hints, the settings menu, the replay
-    /// screens and the reconnect screen. Game1 sets the batch, font and UI texture before Init.
+    /// Draws over the flight: instruments, hints, the settings menu and the replay screens.
     /// </summary>
     class HUD
     {
@@ -36,8 +35,6 @@ namespace GalveTec
         private float pitch;
         private float roll;
 
-        private TimeSpan blinkTime = TimeSpan.Zero;
-
         // whole numbers; the zero section keeps a value like -0.3 from showing as "-0"
         private const string Whole = "0;-0;0";
 
@@ -52,10 +49,7 @@ namespace GalveTec
             HeadingTopOrigin = new Rectangle(360, 534, 178, 178);
         }
 
-        /// <summary>
-        /// Inside the cockpit the model's own panel fills the lower screen, so the instruments go
-        /// to the top left; in the outside views they sit at the bottom left.
-        /// </summary>
+        // top left in the cockpit, bottom left in the outside views
         public void SetInstrumentPosition(bool outsideView, ref UserSettings settings)
         {
             switch (settings.instrumentDisplay)
@@ -85,17 +79,11 @@ namespace GalveTec
 
         public void Update(GameTime gameTime)
         {
-            // the stall light blinks twice a second
-            blinkTime += gameTime.ElapsedGameTime;
-            if (blinkTime >= TimeSpan.FromSeconds(0.5))
-            {
-                blinkTime -= TimeSpan.FromSeconds(0.5);
-            }
         }
 
         public void SetPlaneOrientation(Vector3 direction, float pitchDegrees, float rollDegrees)
         {
-            // North is -Z and east +X, so runway 33 reads about 323 and runway 15 about 143.
+            // north is -Z, east +X: runway 33 reads 324
             heading = MathHelper.ToDegrees(Convert.ToSingle(Math.Atan2(direction.X, -direction.Z)));
             if (heading < 0)
             {
@@ -105,9 +93,7 @@ namespace GalveTec
             roll = rollDegrees;
         }
 
-        /// <summary>
-        /// Game1's debug counters; they are not shown.
-        /// </summary>
+        // Game1's debug counters, not shown
         public void SetCorrectionValues(int x, int y, int z)
         {
         }
@@ -154,13 +140,8 @@ namespace GalveTec
                 }
                 else if (crash)
                 {
-                    // A keeps the wreck; B clears it, which only matters for the burning wreck.
-                    // Both texts name their button.
                     DrawHint(Strings.NewPlane, 460, 400, 1f);
-                    if (crashType == CrashType.Dirt)
-                    {
-                        DrawHint(Strings.NewPlaneNoFire, 460, 440, 1f);
-                    }
+                    DrawHint(Strings.NewPlaneNoFire, 460, 440, 1f);
                 }
 
                 if (!settings.hideOnScreenInstructions)
@@ -221,7 +202,7 @@ namespace GalveTec
             spriteBatch.Draw(Instruments, new Rectangle(x + Convert.ToInt32(3 * s), y - Convert.ToInt32(1 * s), size, size), HeadingTopOrigin,
                 Color.White, 0.0f, Vector2.Zero, SpriteEffects.None, 0.0f);
 
-            // Altitudes arrive as scene units (10 m) times 3.281, so ten times that is feet.
+            // altitudes come as scene units × 3.281; a unit is 10 m (the physics, in m, is 10 × scene)
             float tx = x + 165 * s;
             float step = 26 * s;
             float t = 0.8f * s;
@@ -233,16 +214,13 @@ namespace GalveTec
             DrawText("ALT " + (altitude * 10).ToString("#,0;-#,0;0", culture) + " ft", tx, y + 5 * step, Color.White, t);
             DrawText("AGL " + (altitudeAboveGround * 10).ToString("#,0;-#,0;0", culture) + " ft", tx, y + 6 * step, Color.White, t);
             DrawText("PITCH " + pitch.ToString(Whole, culture) + "  BANK " + roll.ToString(Whole, culture), tx, y + 7 * step, Color.White, t);
-            if (stall && blinkTime < TimeSpan.FromSeconds(0.25))
+            if (stall)
             {
                 DrawText("STALL", tx, y + 8 * step, Color.Red, t);
             }
         }
 
-        /// <summary>
-        /// The R mark with the position in the recording, || while paused, and the position and
-        /// a set region as arrows along a line.
-        /// </summary>
+        // R with the position (|| while paused); the position and a set region as arrows
         private void DrawReplayPosition(Replay replay, CultureInfo culture)
         {
             float position = replay.GetCurrentReplayPosition();
@@ -351,8 +329,7 @@ namespace GalveTec
             if (replay.replaySaveScreenActive || replay.replayLoadScreenActive)
             {
                 bool load = replay.replayLoadScreenActive;
-                // Game1 starts a load only when this is set; on the load screen a slot that
-                // LoadCurrentSlot would refuse is grey and gets the red arrow.
+                // Game1 starts a load only when this is set; a slot LoadCurrentSlot refuses is grey
                 replay.loadPossible = load && SlotLoadable(replay, replay.fileSlot, largeIsland);
                 DrawText(load ? Strings.SelectLoadSlot : Strings.SelectSaveSlot, 460, 100, Color.White, 1f);
                 for (int i = 0; i < replay.maxFiles; i++)
@@ -397,19 +374,13 @@ namespace GalveTec
             }
         }
 
-        /// <summary>
-        /// The rule of Replay.LoadCurrentSlot: the example always, a saved slot only on the island
-        /// size it was recorded on ("1" small, "2" large, "0" empty).
-        /// </summary>
+        // the rule of Replay.LoadCurrentSlot: the example, or a slot saved on this island ("1" small, "2" large)
         private bool SlotLoadable(Replay replay, int slot, bool largeIsland)
         {
             return slot == replay.maxFiles || replay.fileDescriptions[slot + replay.maxFiles] == (largeIsland ? "2" : "1");
         }
 
-        /// <summary>
-        /// LeftFlyer flies with the right stick and looks with the left one, RightFlyer the other
-        /// way round.
-        /// </summary>
+        // LeftFlyer flies with the right stick and looks with the left one, RightFlyer the other way round
         private float DrawSticks(UserSettings settings, bool flight, float x, float y)
         {
             string flyStick = settings.stickLayout == StickLayout.LeftFlyer ? "RS " : "LS ";
@@ -423,10 +394,7 @@ namespace GalveTec
             return DrawHint(viewStick + Strings.LeftRightView, x, y, 0.8f);
         }
 
-        /// <summary>
-        /// Seat and sun: DPad moves, LB/RB moves the seat (LB to the front), A keeps, B restores,
-        /// Y gives the factory value.
-        /// </summary>
+        // seat and sun: A keeps, B restores, Y gives the factory value
         private void DrawAdjustHints(bool seat)
         {
             float y = DrawHint("DPad: " + Strings.Up + "/" + Strings.Down, 460, 420, 0.8f);
@@ -440,7 +408,7 @@ namespace GalveTec
             DrawHint("Y: " + Strings.Reset, 460, y, 0.8f);
         }
 
-        // visibility and volumes: DPad or stick left/right, A keeps the value (B does nothing)
+        // visibility and volumes: A keeps the value, B does nothing
         private void DrawValueHints()
         {
             float y = DrawHint("DPad: " + Strings.Left + "/" + Strings.Right, 460, 420, 0.8f);
@@ -456,10 +424,7 @@ namespace GalveTec
             DrawHint(B, b, 700, 660, 1f);
         }
 
-        /// <summary>
-        /// One menu line; the selected one gets the arrow, a line trial mode refuses is grey and
-        /// gets the red arrow.
-        /// </summary>
+        // a menu line; the selected one gets the arrow, a refused one is grey with the red arrow
         private void DrawEntry(string text, int index, int selection, bool refused)
         {
             float y = 150 + 36 * index;

@@ -2,8 +2,8 @@
 // Run plays one frame per line of the pad script on standard input, in simulated time (no
 // waiting), and prints what SpriteBatch drew as a line `frame N: ...`. No window, no picture.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
@@ -64,40 +64,29 @@ namespace Microsoft.Xna.Framework
     }
 
     /// <summary>
-    /// The frame counter and the numbered lines the stand-in prints. A thread of the game that
-    /// loads or saves (it creates buffers or opens files off the main thread) is waited for
-    /// before the next frame, so such work takes no frames of simulated time.
+    /// The frame counter and the numbered lines the stand-in prints.
     /// </summary>
     internal static class FrameLog
     {
         internal static int Frame;
-        internal static Thread MainThread;
-        private static List<Thread> workers = new List<Thread>();
 
-        internal static void NoteWorker()
+        /// <summary>
+        /// Waits for the threads the game keeps in its fields, or one level down (the island
+        /// loader, the replay's file thread), so loading and saving take no frames of simulated time.
+        /// </summary>
+        internal static void JoinThreads(object owner, int depth)
         {
-            lock (workers)
+            foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                if (MainThread != null && Thread.CurrentThread != MainThread && !workers.Contains(Thread.CurrentThread))
+                object value = field.GetValue(owner);
+                Thread thread = value as Thread;
+                if (thread != null && thread.IsAlive && thread != Thread.CurrentThread)
                 {
-                    workers.Add(Thread.CurrentThread);
+                    thread.Join();
                 }
-            }
-        }
-
-        internal static void JoinWorkers()
-        {
-            Thread[] started;
-            lock (workers)
-            {
-                started = workers.ToArray();
-                workers.Clear();
-            }
-            foreach (Thread worker in started)
-            {
-                if (worker != Thread.CurrentThread)
+                else if (value != null && depth > 0 && value.GetType().Assembly == owner.GetType().Assembly)
                 {
-                    worker.Join();
+                    JoinThreads(value, depth - 1);
                 }
             }
         }
@@ -143,7 +132,6 @@ namespace Microsoft.Xna.Framework
         {
             graphicsDeviceManager.CreateDevice();
             FrameLog.Frame = 0;
-            FrameLog.MainThread = Thread.CurrentThread;
             Guide.IsVisible = false;
             PadScript.Read("");
             GamePad.rumbleLeft = 0;
@@ -156,7 +144,7 @@ namespace Microsoft.Xna.Framework
             {
                 for (int frames = PadScript.Read(line); frames > 0 && !exitRequested; frames--)
                 {
-                    FrameLog.JoinWorkers();
+                    FrameLog.JoinThreads(this, 1);
                     FrameLog.Frame++;
                     Guide.CompleteOverlay();
                     gameTime = new GameTime(TargetElapsedTime, gameTime.TotalGameTime + TargetElapsedTime);
@@ -171,7 +159,6 @@ namespace Microsoft.Xna.Framework
                 }
             }
             UnloadContent();
-            FrameLog.MainThread = null;
         }
 
         public void Exit()

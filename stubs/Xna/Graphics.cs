@@ -573,7 +573,6 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public VertexBuffer(GraphicsDevice graphicsDevice, int sizeInBytes, BufferUsage usage)
         {
-            FrameLog.NoteWorker();
         }
 
         public void SetData<T>(T[] data) where T : struct
@@ -593,7 +592,6 @@ namespace Microsoft.Xna.Framework.Graphics
     {
         public IndexBuffer(GraphicsDevice graphicsDevice, Type indexType, int elementCount, BufferUsage usage)
         {
-            FrameLog.NoteWorker();
         }
 
         public void SetData<T>(T[] data) where T : struct

@@ -19,7 +19,6 @@ namespace Microsoft.Xna.Framework.Storage
 
         public StorageContainer OpenContainer(string titleName)
         {
-            FrameLog.NoteWorker();
             string root = Environment.GetEnvironmentVariable("XNA_SAVED_GAMES");
             if (string.IsNullOrEmpty(root))
             {
@@ -38,11 +37,7 @@ namespace Microsoft.Xna.Framework.Storage
 
         public static string TitleLocation
         {
-            get
-            {
-                FrameLog.NoteWorker();
-                return AppContext.BaseDirectory;
-            }
+            get { return AppContext.BaseDirectory; }
         }
 
         public string Path { get; private set; }

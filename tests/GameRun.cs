@@ -5,7 +5,8 @@ using Xunit;
 namespace GalveTec.Tests
 {
     /// <summary>
-    /// Tests that hand Game1 a pad script through the console share it, so they run one at a time.
+    /// Tests that make a Game1 (it sets the text culture), hand it a pad script through the
+    /// console or open the island files (the game opens them unshared) run one at a time.
     /// </summary>
     [CollectionDefinition("Console")]
     public class ConsoleCollection

@@ -9,6 +9,7 @@ namespace GalveTec.Tests
     /// <summary>
     /// The terrain record and the shipped island and replay data, read by the game's own loaders.
     /// </summary>
+    [Collection("Console")]
     public class IslandTests
     {
         [Fact]

@@ -11,6 +11,7 @@ namespace GalveTec.Tests
     /// The physics library driven as Game1 drives it: the shipped VDData_202 texture, ground
     /// heights in physics units (10 x scene) and a step of 1/30 s.
     /// </summary>
+    [Collection("Console")]
     public class PhysicsTests
     {
         const float Runway = 250f;

@@ -20,13 +20,17 @@ namespace GalveTec.Tests
             // A play, A pause, RT and LT scrub; options: region start (X), RT, end (Y); loop on; play; Back
             string[] lines = GameRun.Play(FlyAndEnter + "A\n*20\nA\n*3\nRightTrigger=1 *3\n*3\nLeftTrigger=1\n*3\nX\n*3\nA\n*3\nX\n*3\nRightTrigger=1\nY\n*3\nB\n*3\nDPadDown\n*3\nA\n*3\nB\n*3\nA\n*40\nBack\n*3\n");
 
+            // When the island loader has finished on the frame that started it (no loading screen
+            // was shown), the flight and its recording begin a frame earlier: one frame longer,
+            // the same replay frames show a percent lower from 22 % on.
+            int longer = GameRun.Find(lines, "...Loading Terrain:", 0) == -1 ? 1 : 0;
             int replay = GameRun.Find(lines, "Back: End Replay", 0);
             Assert.Contains("R 99 %  ||", lines[replay]);
-            int paused = GameRun.Find(lines, "R 23 %  ||", GameRun.Find(lines, "R 22 % |", replay));
-            int scrubbed = GameRun.Find(lines, "R 44 %  ||", GameRun.Find(lines, "R 55 %  ||", paused));
-            int region = GameRun.Find(lines, "X: Set Start 44 % | Y: Set End 55 %", scrubbed);
+            int paused = GameRun.Find(lines, "R " + (23 - longer) + " %  ||", GameRun.Find(lines, "R 22 % |", replay));
+            int scrubbed = GameRun.Find(lines, "R 44 %  ||", GameRun.Find(lines, "R " + (55 - longer) + " %  ||", paused));
+            int region = GameRun.Find(lines, "X: Set Start 44 % | Y: Set End " + (55 - longer) + " %", scrubbed);
             int loop = GameRun.Find(lines, "R 44 % |", GameRun.Find(lines, "Continous Replay:  ON", region));
-            Assert.True(GameRun.Find(lines, "R 44 % |", GameRun.Find(lines, "R 54 % |", loop)) > loop);
+            Assert.True(GameRun.Find(lines, "R 44 % |", GameRun.Find(lines, "R " + (54 - longer) + " % |", loop)) > loop);
             Assert.True(GameRun.Find(lines, "Back: Replay", loop) > loop);
         }
 

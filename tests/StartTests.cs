@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace GalveTec.Tests
@@ -17,9 +18,10 @@ namespace GalveTec.Tests
             Assert.True(choice > title);
             Assert.Contains("Small Map", lines[choice]);
             Assert.True(GameRun.Find(lines, "storage device selector", title) > title);
-            int loading = GameRun.Find(lines, "...Loading Terrain:  0 / 3 ...", choice);
-            Assert.True(loading > choice);
-            Assert.True(GameRun.Find(lines, "IAS 0 kn", loading) > loading);
+            // The frame that starts the island loader shows the step the loader has reached by
+            // then, or the flight when it has already finished; the frame after it, the flight.
+            int flight = GameRun.Find(lines, "IAS 0 kn", choice);
+            Assert.True(flight == choice + 1 || flight == choice + 2 && Regex.IsMatch(lines[choice + 1], @"\.\.\.Loading Terrain:  [0-3] / 3 \.\.\. \| Instruments13 \| IslandMenu \| Pictures\\"), lines[choice + 1]);
         }
     }
 }

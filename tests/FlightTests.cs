@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace GalveTec.Tests
@@ -35,6 +36,24 @@ namespace GalveTec.Tests
                 n = GameRun.Find(lines, step, n);
                 Assert.True(n > 0, step);
             }
+        }
+
+        [Fact]
+        public void ChaseCameraTiltedOverAClimbingPlaneKeepsItsDistance()
+        {
+            // The chase camera as Game1 drives it: the unit heading of a 63 degree climb, the view
+            // turned 80 degrees.
+            CameraObject camera = new CameraObject();
+            camera.followAircraft = true;
+            camera.aircraftDirection = Vector3.Normalize(new Vector3(1f, 2f, 0f));
+            camera.AircraftZ = 80f;
+            for (int frame = 0; frame < 60; frame++)
+            {
+                camera.CalculateCamPosition(Quaternion.Identity);
+            }
+
+            Assert.Equal(2f, (camera.cameraPosition - camera.aircraftPosition).Length(), 3);
+            Assert.Equal(1f, camera.cameraLookAtDirection.Length(), 3);
         }
 
         [Fact]

@@ -20,6 +20,7 @@ namespace GalveTec.Tests
             cell.X = 10;
             cell.Y = 8;
             cell.cellCenterX = 5376f;
+            cell.cellRadius = 362f;
             cell.vertices = new VertexData[10];
             for (int n = 0; n < 10; n++)
             {
@@ -49,6 +50,7 @@ namespace GalveTec.Tests
             Assert.Equal(10, read.X);
             Assert.Equal(8, read.Y);
             Assert.Equal(5376f, read.cellCenterX);
+            Assert.Equal(362f, read.cellRadius);
             Assert.Equal(9f, read.vertices[9].x);
             Assert.Equal(-9f, read.vertices[9].Tv);
             Assert.Equal(cell.indices, read.indices);
@@ -85,6 +87,12 @@ namespace GalveTec.Tests
             Vector3 onRunway = new Vector3(5375.43f, 25.3f, -3780.86f);
             trees.Update(ref camera, onRunway);
             Assert.False(trees.TreeCollision);
+
+            // The last 0.64 units of a quad round to data point 200: kept in the last column
+            // and the last row of the 200 x 200 points.
+            TreeQuad quad = new TreeQuad();
+            Assert.Equal(199, quad.GetClosestTreeIndex(255.5f, -8192f, 0, 0));
+            Assert.Equal(199 * 200 + 100, quad.GetClosestTreeIndex(128f, 255.5f - 8192f, 0, 0));
         }
 
         [Fact]

@@ -151,13 +151,14 @@ namespace GalveTec.Tests
         [Fact]
         public void LiftElementReadBackGivesTheCoefficientsOfItsPolars()
         {
-            // Flat element, 2 m2; polars at flap 0 and 20, AoA -4..8, Cl = 0.3 + 0.1 AoA (+0.4 at
-            // flap 20), Cd 0.02 (0.04).
+            // Flat element, 2 m2, chord 1 m; polars at flap 0 and 20, AoA -4..8, Cl = 0.3 + 0.1 AoA
+            // (+0.4 at flap 20), Cd 0.02 (0.04), Cm 0.1 (0).
             ADElementData data = new ADElementData();
             data.fAngleOfIncidence = 0f;
             data.dReferenceSurface = 2f;
-            PolarData flap0 = Polar(0, 0f, 0.02f);
-            PolarData flap20 = Polar(20, 0.4f, 0.04f);
+            data.fChordlength = 1f;
+            PolarData flap0 = Polar(0, 0f, 0.02f, 0.1f);
+            PolarData flap20 = Polar(20, 0.4f, 0.04f, 0f);
             byte[] bytes = new byte[data.GetNumberOfBytes() + 4 + flap0.GetNumberOfBytes() + flap20.GetNumberOfBytes()];
             int index = data.GetBytes(ref bytes, 0);
             BitConverter.GetBytes(2).CopyTo(bytes, index);
@@ -185,6 +186,15 @@ namespace GalveTec.Tests
             Assert.Equal(Polars.EStallWarning.Stall, warning);
             Assert.Equal(0f, Coefficient(element, -5f, 20f, out drag, out warning));
             Assert.Equal(Polars.EStallWarning.Stall, warning);
+
+            // The pitching moment about the span: Cm 0.1 * 0.5 * 1.225 * 20^2 * 2 m2 * 1 m; a flow
+            // along the span gives no lift.
+            Vector3 lift, dragForce, moment;
+            float cl;
+            element.GetForcesMoment(out lift, out dragForce, out moment, out cl, out warning, new Vector3(-20f, 0, 0), Vector3.Zero, 0f, true);
+            Assert.Equal(-49f, moment.Z, 2);
+            element.GetForcesMoment(out lift, out dragForce, out moment, out cl, out warning, new Vector3(0, 0, -20f), Vector3.Zero, 0f, true);
+            Assert.Equal(Vector3.Zero, lift);
         }
 
         static Aircraft Load()
@@ -238,7 +248,7 @@ namespace GalveTec.Tests
             }
         }
 
-        static PolarData Polar(int flap, float clOffset, float cd)
+        static PolarData Polar(int flap, float clOffset, float cd, float cm)
         {
             PolarData polar = new PolarData();
             polar.nFlapAngle = flap;
@@ -247,7 +257,7 @@ namespace GalveTec.Tests
                 polar.AoA.Add(aoa);
                 polar.Cl.Add(0.3f + 0.1f * aoa + clOffset);
                 polar.Cd.Add(cd);
-                polar.Cm.Add(0f);
+                polar.Cm.Add(cm);
             }
             return polar;
         }

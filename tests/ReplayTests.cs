@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework.GamerServices;
 using Xunit;
 
@@ -32,6 +34,27 @@ namespace GalveTec.Tests
             int loop = GameRun.Find(lines, "R 44 % |", GameRun.Find(lines, "Continous Replay:  ON", region));
             Assert.True(GameRun.Find(lines, "R 44 % |", GameRun.Find(lines, "R " + (54 - longer) + " % |", loop)) > loop);
             Assert.True(GameRun.Find(lines, "Back: Replay", loop) > loop);
+        }
+
+        [Fact]
+        public void PausedScrubAtAFractionOfTheTriggerMovesThatFractionOfTheFrames()
+        {
+            GameRun.NewSavedGames();
+            // paused after 20 frames of play: RT 0.27 for 10 frames is 27 frames on, LT for 3 is
+            // 30 back
+            string[] lines = GameRun.Play(FlyAndEnter + "A\n*20\nA\n*3\nRightTrigger=0.27 *10\nLeftTrigger=1 *3\n*3\nBack\n*3\n");
+
+            List<int> paused = new List<int>();
+            foreach (string line in lines)
+            {
+                Match match = Regex.Match(line, "R (\\d+) %  \\|\\|");
+                if (match.Success)
+                {
+                    paused.Add(int.Parse(match.Groups[1].Value));
+                }
+            }
+            // the first is the end of the recording, the second the pause
+            Assert.True(paused[paused.Count - 1] < paused[1]);
         }
 
         [Fact]

@@ -181,7 +181,10 @@ namespace ObroNex
             // Lift is perpendicular to both span and flow, so it vanishes when flow runs along the
             // span.
             vLiftForce_ac = Vector3.Cross(this.vSpan_ac, vIncidentFlowVelocityNorm_ac);
-            vLiftForce_ac.Normalize();
+            if (vLiftForce_ac != Vector3.Zero)
+            {
+                vLiftForce_ac.Normalize();
+            }
 
             vLiftForce_ac = Vector3.Multiply(vLiftForce_ac, (float)Liftforce);
         }

@@ -646,11 +646,12 @@ namespace ObroNex
 
         public static void IEM1(ref Vector3 Position, ref Vector3 Velocity, Vector3 Acceleration, ref Vector3 Orientation, ref Vector3 AngularVelocity, Vector3 AngularAcceleration, float dT)
         {
+            // The position terms take the velocity from before this step: x + v dT + a dT^2 / 2.
+            Position = Position + Vector3.Multiply(Velocity, (float)dT) + Vector3.Multiply(Acceleration, (float)(0.5 * dT * dT));
             Velocity = Velocity + Vector3.Multiply(Acceleration, (float) dT);
-            Position = Position + Vector3.Multiply(Acceleration, (float)(0.5 * dT * dT));
 
+            Orientation = Orientation + Vector3.Multiply(AngularVelocity, (float)dT) + Vector3.Multiply(AngularAcceleration, (float)(0.5 * dT * dT));
             AngularVelocity = AngularVelocity + Vector3.Multiply(AngularAcceleration, (float)dT);
-            Orientation = Orientation + Vector3.Multiply(AngularAcceleration, (float)(0.5 * dT * dT));
         }
 
         /// <summary>

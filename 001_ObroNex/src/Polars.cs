@@ -208,21 +208,21 @@ namespace ObroNex
         }
 
         /// <summary>
-        /// An integer flap with its own polar returns it with fT left at 0. Otherwise
-        /// Convert.ToInt32 rounds to nearest, with halves to even, to pick the table slot, while fT
-        /// uses the unrounded flap. With polars at 0 and 10, flap 3.4 gives fT = 3.4 / 10 = 0.34.
+        /// An integer flap with its own polar returns it with fT left at 0. Otherwise the lower
+        /// polar is taken at the flap rounded down and the upper one at the flap rounded up, while
+        /// fT uses the unrounded flap. With polars at 0 and 10, flap 3.4 gives fT = 3.4 / 10 = 0.34.
         /// </summary>
         private void GetUpperLowerPolar(ref Polar UpperPolar, ref Polar LowerPolar, ref double fT, float Flap)
         {
             int iFlap = Convert.ToInt32(Flap);
-            if (CalcPolars.ContainsKey(iFlap))
+            if (iFlap == Flap && CalcPolars.ContainsKey(iFlap))
             {
                 UpperPolar = CalcPolars[iFlap];
                 LowerPolar = CalcPolars[iFlap];
                 return;
             }
-            int Index = iFlap - PolarsFlapAngle.Min();
-            UpperPolar = UpperPolars[Index];
+            int Index = (int)Math.Floor(Flap) - PolarsFlapAngle.Min();
+            UpperPolar = UpperPolars[(int)Math.Ceiling(Flap) - PolarsFlapAngle.Min()];
             LowerPolar = LowerPolars[Index];
             fT = Math.Abs((double)(LowerPolar.GetFlapAngle() - Flap)) / Math.Abs((double)(UpperPolar.GetFlapAngle() - LowerPolar.GetFlapAngle()));
         }

@@ -24,8 +24,9 @@ namespace GalveTec
         VertexBuffer vertexbuffer;
         IndexBuffer indexBuffer;
         /// <summary>
-        /// Set by the caller before Draw. The effect must expose "SurfaceTexture" and
-        /// "TexCorrection" parameters, because Draw writes both by name.
+        /// Set by the caller before Draw. The effect must expose "SurfaceTexture", "TexCorrection",
+        /// "Model", "ModelViewProj", "CamPosition" and "DirectionalLight" parameters, because Draw
+        /// writes them by name.
         /// </summary>
         public Effect APeffect;
         /// <summary>
@@ -803,6 +804,10 @@ namespace GalveTec
             // XNA uses row vectors, so the object is rotated first, then scaled, then moved to
             // position.
             Matrix world = Matrix.CreateFromYawPitchRoll(rotation.Y, rotation.X, rotation.Z) * Matrix.CreateScale(scale) * Matrix.CreateTranslation(position);
+            APeffect.Parameters["Model"].SetValue(world);
+            APeffect.Parameters["ModelViewProj"].SetValue(world * camera.cameraViewMatrix * camera.cameraProjectionMatrix);
+            APeffect.Parameters["CamPosition"].SetValue(new Vector4(camera.cameraPosition.X, camera.cameraPosition.Y, camera.cameraPosition.Z, 0.0f));
+            APeffect.Parameters["DirectionalLight"].SetValue(new Vector4(sunPosition.X, sunPosition.Y, sunPosition.Z, 0.0f));
 
             int offset = 0;
 

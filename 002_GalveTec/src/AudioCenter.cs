@@ -141,14 +141,21 @@ using Microsoft.Xna.Framework.Storage;
                     if (CueRunningEngine.IsStopped || CueRunningEngine.IsStopping)
                     {
                         CueRunningEngine = ACSoundBank.GetCue("StartnRunEngine");
-                        CueRunningEngine.Apply3D(ACListener, ACEmitter);
+                        if (bApply3DSound)
+                        {
+                            CueRunningEngine.Apply3D(ACListener, ACEmitter);
+                        }
                     }
 
                     // Apply3D is called before Play because a positioned cue needs its 3D settings
-                    // before it starts. Once it is playing, only the RPM variable is updated.
+                    // before it starts, while 3D sound is applied. Once it is playing, only the
+                    // RPM variable is updated.
                     if (!CueRunningEngine.IsPlaying)
                     {
-                        CueRunningEngine.Apply3D(ACListener, ACEmitter);
+                        if (bApply3DSound)
+                        {
+                            CueRunningEngine.Apply3D(ACListener, ACEmitter);
+                        }
                         CueRunningEngine.Play();
                     }
                     else
@@ -191,12 +198,18 @@ using Microsoft.Xna.Framework.Storage;
                     if (CueRunningEngine2.IsStopped || CueRunningEngine2.IsStopping)
                     {
                         CueRunningEngine2 = ACSoundBank.GetCue("RunningEngine");
-                        CueRunningEngine2.Apply3D(ACListener, ACEmitter);
+                        if (bApply3DSound)
+                        {
+                            CueRunningEngine2.Apply3D(ACListener, ACEmitter);
+                        }
                     }
 
                     if (!CueRunningEngine2.IsPlaying)
                     {
-                        CueRunningEngine2.Apply3D(ACListener, ACEmitter);
+                        if (bApply3DSound)
+                        {
+                            CueRunningEngine2.Apply3D(ACListener, ACEmitter);
+                        }
                         CueRunningEngine2.Play();
                     }
                     else
@@ -210,7 +223,8 @@ using Microsoft.Xna.Framework.Storage;
             }
 
             /// <summary>
-            /// This stops only the start-and-run cue, using the fade authored in the sound bank.
+            /// This stops the start-and-run cue and the running-engine cue, using the fade
+            /// authored in the sound bank.
             /// </summary>
             private void SoundCutOffEngine()
             {
@@ -218,6 +232,10 @@ using Microsoft.Xna.Framework.Storage;
                 if (CueRunningEngine.IsPlaying)
                 {
                     CueRunningEngine.Stop(AudioStopOptions.AsAuthored); //トランジション付きで停止
+                }
+                if (CueRunningEngine2.IsPlaying)
+                {
+                    CueRunningEngine2.Stop(AudioStopOptions.AsAuthored);
                 }
             }
 
@@ -386,7 +404,7 @@ using Microsoft.Xna.Framework.Storage;
 
                 if (eCurrentMusicTitle == MusicTitle.Medley)
                 {
-                    if (CueMedley.IsPlaying)
+                    if (!CueMedley.IsPlaying)
                     {
                         PlayMedley();
                     }
@@ -530,9 +548,9 @@ using Microsoft.Xna.Framework.Storage;
                     if (!CueExplo1.IsPlaying) //"Explo1"がまだPlayされていなければ
                     {
 
-                        // Only a fully stopped cue is replaced. A cue that is still stopping is
-                        // left alone, and Play is not called on it.
-                        if (CueExplo1.IsStopped)
+                        // A finished or stopping cue cannot be replayed, so a new instance is
+                        // fetched.
+                        if (CueExplo1.IsStopped || CueExplo1.IsStopping)
                         {
                             CueExplo1 = FXSoundBank.GetCue("Explo1");
                         }

@@ -56,6 +56,7 @@ namespace GalveTec
 
                 effect.Parameters["Model"].SetValue(world);
                 effect.Parameters["ModelViewProj"].SetValue(world * camera.cameraViewMatrix * camera.cameraProjectionMatrix);
+                effect.Parameters["Glas"].SetValue(false);
                 effect.CommitChanges();
 
                 // The building body is only drawn within 80 units of the camera, while the glass
@@ -63,6 +64,9 @@ namespace GalveTec
                 if ((buildingPosition - camera.cameraPosition).Length() < 80.0f)
                 model.Meshes[0].Draw(); // Draw building
 
+                // In the shadow pass Glas stays false, as for the aircraft's cockpit glass.
+                effect.Parameters["Glas"].SetValue(!ShadowOnly);
+                effect.CommitChanges();
                 model.Meshes[1].Draw(); // Draw glass
             }
         }

@@ -381,7 +381,7 @@ namespace GalveTec
                 // CamActualY turns around world up and CamActualZ tilts around the side axis, both
                 // in degrees.
                 Vector3 newLookAtDir = Vector3.Transform(aircraftDirection, Matrix.CreateRotationY(MathHelper.ToRadians(CamActualY)));
-                Vector3 newLookAtDirCross = Vector3.Cross(newLookAtDir, Vector3.Up);
+                Vector3 newLookAtDirCross = Vector3.Normalize(Vector3.Cross(newLookAtDir, Vector3.Up));
                 newLookAtDir = Vector3.Transform(newLookAtDir, Matrix.CreateFromAxisAngle(newLookAtDirCross, MathHelper.ToRadians(CamActualZ)));
                 cameraLookAtDirection = newLookAtDir;
                 if (!insideAircraft)

@@ -2655,7 +2655,7 @@ namespace GalveTec
                                     }
 
                                     // Hack check for NaN in position
-                                    if (camera1.cameraPosition.X == float.NaN || camera1.cameraPosition.Y == float.NaN || camera1.cameraPosition.Z == float.NaN)
+                                    if (float.IsNaN(camera1.cameraPosition.X) || float.IsNaN(camera1.cameraPosition.Y) || float.IsNaN(camera1.cameraPosition.Z))
                                     {
                                         camera1.cameraPosition = this.aircraft.position;
                                     }
@@ -2769,11 +2769,12 @@ namespace GalveTec
                                         bool valleyCrash = aircraft.CheckForGroundCollision(ref this.planePhysics, ref terrain);
 
                                         // A wheel touching ground that lies below 1.34 scene units
-                                        // counts as touching water. Line 2579 uses the same 1.34
-                                        // threshold to choose the water crash type. Both values
+                                        // counts as touching water. The wheel heights are physics
+                                        // units (10 x scene), so the threshold is 13.4 here. The
+                                        // crash type below uses the same 1.34 scene units; both
                                         // must stay equal, or a wheel crash would be classified
                                         // inconsistently.
-                                        bool terrainCrash = (aircraft.groundContactLeft && aircraft.terrainHeightLeft < 1.34f) || (aircraft.groundContactRight && aircraft.terrainHeightRight < 1.34f) || (aircraft.groundContactFront && aircraft.terrainHeightFront < 1.34f);
+                                        bool terrainCrash = (aircraft.groundContactLeft && aircraft.terrainHeightLeft < 13.4f) || (aircraft.groundContactRight && aircraft.terrainHeightRight < 13.4f) || (aircraft.groundContactFront && aircraft.terrainHeightFront < 13.4f);
 
                                         // If several causes fire in the same frame, the reason
                                         // priority is tree, then ground collision, then wheels.
@@ -3505,6 +3506,10 @@ namespace GalveTec
             }
             currentLoadingValue++;
             newLoadingValueAvailable = true;
+            if (saveData == true)
+            {
+                fileStream.Close();
+            }
         }
 
         /// <summary>

@@ -170,10 +170,11 @@ namespace GalveTec
                         }
                     }
 
-                    // The sign-in result is read only on the frame after the overlay closes, when
-                    // Update has set triggerGuideClosing. Reading it earlier would see the player
-                    // still signed out and queue the error message at once.
-                    if (triggerGuideClosing)
+                    // The sign-in result is read only on the frame after the sign-in overlay
+                    // closes, when Update has set triggerGuideClosing; not on the frame that opens
+                    // it, where another overlay may just have closed. Reading it earlier would see
+                    // the player still signed out and queue the error message at once.
+                    else if (triggerGuideClosing)
                     {
                         signInRequired = false;
                         signInRequiredActive = false;

@@ -454,7 +454,7 @@ namespace GalveTec
 
             #region show start screen and terrain select picture
             // stretch here does not define "points" but "pixels on screen" to scale image up or down:
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.FrontToBack, SaveStateMode.SaveState);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.BackToFront, SaveStateMode.SaveState);
 
             if (StartScreenActive && startScreenStageOne)
             {
@@ -622,8 +622,8 @@ namespace GalveTec
 
 
             // During a fade the old picture sits at layer depth 1.0 and the new one at 0.90; with
-            // FrontToBack sorting the higher depth is drawn later, so the order of these two
-            // passes on screen comes from the depths, not from the code order.
+            // BackToFront sorting the lower depth is drawn later, so the new picture fades in over
+            // the old one whatever the code order of these two passes.
             if (transitionActive)
             {
                 // save current picture for future use

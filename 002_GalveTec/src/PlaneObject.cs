@@ -113,7 +113,14 @@ namespace GalveTec
             model.Meshes[32].Draw(); //BavarianWhip
             model.Meshes[36].Draw();
             model.Meshes[38].Draw(); //BavarianInvisibleWhip
+            // The blades are drawn with their turned bone transform in front of the world matrix.
+            AircraftEffect.Parameters["Model"].SetValue(rudderTransform * world);
+            AircraftEffect.Parameters["ModelViewProj"].SetValue(rudderTransform * world * camera.cameraViewMatrix * camera.cameraProjectionMatrix);
+            AircraftEffect.CommitChanges();
             model.Meshes[39].Draw(); //PropellerBlades (extended 3d)
+            AircraftEffect.Parameters["Model"].SetValue(world);
+            AircraftEffect.Parameters["ModelViewProj"].SetValue(world * camera.cameraViewMatrix * camera.cameraProjectionMatrix);
+            AircraftEffect.CommitChanges();
 
             
             

@@ -209,9 +209,9 @@ namespace GalveTec
                 // arrays from the file.
                 writer.Write(maxCrashes);
                 // Crash frames are rebased so that the region start becomes frame 0, matching how
-                // ReadReplayRegion stores the frames from index 0. Frames before the start are
-                // moved round by lastFrame. Example: start 49000, lastFrame 49999 and crash frame
-                // 200 gives 200 + 49999 - 49000 = 1199.
+                // ReadReplayRegion stores the frames from index 0. Frames before the start come
+                // after frames start to lastFrame. Example: start 49000, lastFrame 49999 and crash
+                // frame 200 gives 200 + 49999 + 1 - 49000 = 1200.
                 for (int i = 0; i < maxCrashes; i++) //save ALL the crashes though only the ones after the replay region had better maybe save the ones before as well to get rid of blank crash in title playback though maybe its okay as it looks a lot like black landing
                 {
                     writer.Write(crashPositions[i].X);
@@ -228,7 +228,7 @@ namespace GalveTec
                     }
                     else
                     {
-                        crashFrame += lastFrame;
+                        crashFrame += lastFrame + 1;
                         crashFrame -= replayRegionStart;
                     }
                     writer.Write(crashFrame);
@@ -1310,20 +1310,20 @@ namespace GalveTec
         public void SetNextCurrentReplayFrame(float replayFactor)
         {
             // The factor is scaled by 10 and accumulated, so fractional speeds step whole frames
-            // only after the buffer passes plus or minus 1. Example: 0.25 adds 2.5.
-            // Convert.ToInt32 rounds half to even, so 2 frames are taken and 0.5 is kept. A value
-            // of exactly 1.0 does not step.
+            // only after the buffer passes plus or minus 1. Example: 0.25 adds 2.5. The whole
+            // part is taken, so 2 frames are taken and 0.5 is kept. A value of exactly 1.0 does
+            // not step.
             float speedAdjustment = 10;
             bool forwards = replayFactor >= 0.0f;
             fractionBuffer += replayFactor * speedAdjustment;
             if (fractionBuffer > 1.0f) //for forwards and slow mo or backwards replay
             {
-                currentReplayFrame += Convert.ToInt32(fractionBuffer);
+                currentReplayFrame += (int)fractionBuffer;
                 fractionBuffer %= 1.0f;
             }
             else if (fractionBuffer < -1.0f) //for forwards and slow mo or backwards replay
             {
-                currentReplayFrame += Convert.ToInt32(fractionBuffer);
+                currentReplayFrame += (int)fractionBuffer;
                 fractionBuffer %= -1.0f;
             }
             // While playing, one frame is always added on top of any scrub step, so a negative

@@ -128,7 +128,8 @@ namespace GalveTec
             int indexX = Convert.ToInt32((x - remainderX) / 512);
             int indexY = Convert.ToInt32(((y - remainderY) / 512));
 
-            if (indexX >= 0 && indexX <= 15 && indexY >= 0 && indexY <= 15)
+            // A point just west or south of the grid has a negative remainder and index 0.
+            if (indexX >= 0 && indexX <= 15 && indexY >= 0 && indexY <= 15 && remainderX >= 0 && remainderY >= 0)
             {
                 return terrainCells[indexY][indexX].GetNormal(remainderX, remainderY);
             }

@@ -120,11 +120,11 @@ namespace GalveTec
 			// divide coordinates by the size of a data point
 			x /= (quadLength/quadDataLength);
 			// One data point spans 256 / 200 = 1.28 units, so local x 128 becomes column 100; the
-			// index is row * 200 + column, each rounded to nearest.
+			// index is row * 200 + column, each rounded to nearest and kept at 199 or below.
 			y /= (quadLength/quadDataLength);
 
 			// convert back to index
-            retIndex = System.Convert.ToInt32(System.Convert.ToInt32(y) * quadDataLength + System.Convert.ToInt32(x));
+            retIndex = System.Convert.ToInt32(System.Math.Min(System.Convert.ToInt32(y), quadDataLength - 1) * quadDataLength + System.Math.Min(System.Convert.ToInt32(x), quadDataLength - 1));
             
             // check for borders and clamp the index
 			if ( retIndex < 0) 

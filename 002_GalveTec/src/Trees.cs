@@ -393,7 +393,7 @@ namespace GalveTec
                     tmpX = offsetX + (TreeIndex % QuadWidth);
                     Pos.X = tmpX;
                     normZ = (float)tmp;
-                    normZ *= 0.07f;
+                    normZ *= 0.06f;
                     Pos.X += normZ;
                     Pos.X *= 1.28f;
 
@@ -403,7 +403,7 @@ namespace GalveTec
                     tmpY = offsetY + (TreeIndex / QuadWidth);
                     Pos.Z = tmpY;
                     normW = (float)tmp;
-                    normW *= 0.07f;
+                    normW *= 0.06f;
                     Pos.Z += normW;
                     Pos.Z *= 1.28f;
 

@@ -130,7 +130,7 @@ namespace GalveTec
 			cellCenterX     = BitConverter.ToSingle(b, index + 12);
 			cellCenterY     = BitConverter.ToSingle(b, index + 16);
 			cellCenterZ     = BitConverter.ToSingle(b, index + 20);
-			cellRadius      = BitConverter.ToSingle(b, index + 24)/3;
+			cellRadius      = BitConverter.ToSingle(b, index + 24);
 
 			// i = offset from index in the buffer
 			int i = 28;

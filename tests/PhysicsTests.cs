@@ -109,6 +109,19 @@ namespace GalveTec.Tests
         }
 
         [Fact]
+        public void TrimMovesTheElevatorAsFarAsTheSameCommand()
+        {
+            Aircraft trimmed = InFlight(new Vector3(-40f, 0, 0), 1000f, Quaternion.Identity);
+            trimmed.Trim = 5f;
+            Aircraft commanded = InFlight(new Vector3(-40f, 0, 0), 1000f, Quaternion.Identity);
+            commanded.ElevatorDeflection = 5f;
+            Run(trimmed, 60);
+            Run(commanded, 60);
+
+            Assert.Equal(commanded.Pitch, trimmed.Pitch, 3);
+        }
+
+        [Fact]
         public void BlackBoxChannelsComeOutAsItsTable()
         {
             VDBlackBox box = new VDBlackBox();

@@ -81,6 +81,27 @@ namespace GalveTec.Tests
         }
 
         [Fact]
+        public void SaveThatCannotOpenTheStorageContainerReportsTheFailure()
+        {
+            // a file where the container's folder would be
+            string root = GameRun.NewSavedGames();
+            Directory.CreateDirectory(root);
+            File.WriteAllText(Path.Combine(root, "FlightAdventure"), "");
+            Guide.SimulateTrialMode = false;
+            try
+            {
+                string[] lines = GameRun.Play(FlyAndEnter + "X\n*3\nDPadDown\n*3\nDPadDown\n*3\nA\n*5\nDPadDown\n*3\nA\n*10\n");
+
+                int name = GameRun.Find(lines, "keyboard Enter Replay Name", 0);
+                Assert.True(GameRun.Find(lines, "message Saving a Replay | Please ensure the storage device is properly connected", name) > name);
+            }
+            finally
+            {
+                Guide.SimulateTrialMode = true;
+            }
+        }
+
+        [Fact]
         public void TrialModeRefusesToSaveAReplay()
         {
             GameRun.NewSavedGames();

@@ -15,6 +15,9 @@ namespace GalveTec.Tests
         // X: the options, Up wraps to Load Replay, A opens the load screen on slot 1
         private const string OpenLoadScreen = FlyAndEnter + "X\n*3\nDPadUp\n*3\nA\n*5\n";
 
+        // X: the options, Down twice to Save Replay, A opens the save screen on slot 1
+        private const string OpenSaveScreen = FlyAndEnter + "X\n*3\nDPadDown\n*3\nDPadDown\n*3\nA\n*5\n";
+
         [Fact]
         public void RecordedFlightPlaysPausesScrubsAndLoopsARegion()
         {
@@ -64,8 +67,8 @@ namespace GalveTec.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                // options, Save Replay, slot 2, A: the name, then the save
-                string[] lines = GameRun.Play(FlyAndEnter + "X\n*3\nDPadDown\n*3\nDPadDown\n*3\nA\n*5\nDPadDown\n*3\nA\n*10\n");
+                // slot 2, A: the name, then the save
+                string[] lines = GameRun.Play(OpenSaveScreen + "DPadDown\n*3\nA\n*10\n");
                 int name = GameRun.Find(lines, "keyboard Enter Replay Name", 0);
                 Assert.Contains("Slot_2 | small Island", lines[GameRun.Find(lines, "Select Save Slot:", name)]);
 
@@ -90,7 +93,7 @@ namespace GalveTec.Tests
             Guide.SimulateTrialMode = false;
             try
             {
-                string[] lines = GameRun.Play(FlyAndEnter + "X\n*3\nDPadDown\n*3\nDPadDown\n*3\nA\n*5\nDPadDown\n*3\nA\n*10\n");
+                string[] lines = GameRun.Play(OpenSaveScreen + "DPadDown\n*3\nA\n*10\n");
 
                 int name = GameRun.Find(lines, "keyboard Enter Replay Name", 0);
                 Assert.True(GameRun.Find(lines, "message Saving a Replay | Please ensure the storage device is properly connected", name) > name);
@@ -105,7 +108,7 @@ namespace GalveTec.Tests
         public void TrialModeRefusesToSaveAReplay()
         {
             GameRun.NewSavedGames();
-            string[] lines = GameRun.Play(FlyAndEnter + "X\n*3\nDPadDown\n*3\nDPadDown\n*3\nA\n*5\n");
+            string[] lines = GameRun.Play(OpenSaveScreen);
 
             Assert.True(GameRun.Find(lines, "message Save Replay | Buy the full version to save a replay", 0) > 0);
             Assert.Equal(-1, GameRun.Find(lines, "Select Save Slot:", 0));
